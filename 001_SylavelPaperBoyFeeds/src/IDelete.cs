@@ -1,0 +1,5 @@
+namespace Sylavel.PaperBoy.Feeds {
+  public interface IDelete {
+    void Delete();
+  }
+}

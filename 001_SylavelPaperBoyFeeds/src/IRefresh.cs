@@ -1,0 +1,6 @@
+namespace Sylavel.PaperBoy.Feeds
+{
+  public interface IRefresh {
+    void Refresh();
+  }
+}
