@@ -73,10 +73,10 @@ namespace Sylavel.PaperBoy.UI
             feed.Name = this.Name;
             feed.SyncSetting = this.SyncSettings;
             // Stored intervals must be positive: 0 or a negative value falls back to 15 minutes,
-            // and a negative value (the "never" entry, -1) also forces the sync setting to Never.
+            // and a negative value (the "never" entry, -1) also forces the sync setting to Manually.
             feed.Interval = this.Interval > 0 ? this.Interval : 15;
             if (this.Interval < 0)
-                feed.SyncSetting = FeedInterval.Never;
+                feed.SyncSetting = FeedInterval.Manually;
             feed.DownloadEnclosuresAutomatically = this.DownloadEnclosuresAutomatically;
             // Zero means keep all items; it is the same value the constructor reads back as
             // IsKeepAllItems.
@@ -226,11 +226,11 @@ namespace Sylavel.PaperBoy.UI
         public bool IsCustomSync
         {
             get { return this.SyncSettings != FeedInterval.Default; }
-            // Any value assigned, even false, selects Custom; the radio-button pair relies on only
+            // Any value assigned, even false, selects Interval; the radio-button pair relies on only
             // the checked button writing true.
             set 
             {
-                this.SyncSettings = FeedInterval.Custom;
+                this.SyncSettings = FeedInterval.Interval;
                 this.OnPropertyChanged("IsCustomSync");
                 this.OnPropertyChanged("IsDefaultSync");
             }

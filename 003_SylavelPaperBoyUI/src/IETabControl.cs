@@ -20,6 +20,7 @@ namespace Sylavel.PaperBoy.UI
 
         static IETabControl()
         {
+            EventManager.RegisterClassHandler(typeof(IETabControl), Hyperlink.RequestNavigateEvent, new RequestNavigateEventHandler(OnIETabControlRequestNavigate));
         }
 
         /// <summary>

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Navigation;
@@ -58,6 +59,11 @@ namespace Sylavel.PaperBoy.UI
             _frame.NavigationFailed += new NavigationFailedEventHandler(Frame_NavigationFailed);
             _frame.EndInit();
             Content = _frame;
+            // The tab shows the title of its page
+            SetBinding(HeaderProperty, new Binding("DocumentTitle") { Source = _frame });
+            ContextMenu = new ContextMenu();
+            foreach (RoutedUICommand command in new RoutedUICommand[] { CloseTabCommand, CloseOtherTabsCommand, RefreshTabCommand })
+                ContextMenu.Items.Add(new MenuItem { Command = command, CommandTarget = this });
             
             // Registro comandi
             InputBindings.Add(new KeyBinding(CloseTabCommand, Key.W, ModifierKeys.Control));

@@ -11,7 +11,6 @@ using System.IO.Packaging;
 using System.Net;
 using System.IO;
 using System.Configuration;
-using Sylavel.PaperBoy.Feeds.Search;
 using System.Collections.Specialized;
 using System.Windows.Media;
 
@@ -124,7 +123,7 @@ namespace Sylavel.PaperBoy.UI
 			Settings["FeedSettings"] = this.FeedSettings;
 		}
 
-		protected virtual FeedSetting GetFeedSetting(IFeed feed)
+		protected internal virtual FeedSetting GetFeedSetting(IFeed feed)
 		{
 			return GetFeedSetting(feed.Path);
 		}
@@ -197,11 +196,11 @@ namespace Sylavel.PaperBoy.UI
 			// Folders are sorted by Type descending, then by Name, and exposed as the resource
 			// "feedSource" for the markup to bind.
 			feedSource = new CollectionViewSource();
-			feedSource.BeginInit();
+			((ISupportInitialize)feedSource).BeginInit();
 			feedSource.SortDescriptions.Add(new SortDescription("Type", ListSortDirection.Descending));
 			feedSource.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
 			feedSource.CollectionViewType = typeof(FeedListCollectionView);
-			feedSource.EndInit();
+			((ISupportInitialize)feedSource).EndInit();
 			this.Resources.Add("feedSource", feedSource);
 			this.Resources.Add("feedToSettingsConverter", new Sylavel.PaperBoy.UI.Converters.FeedToSettingsConverter(this));
 		}

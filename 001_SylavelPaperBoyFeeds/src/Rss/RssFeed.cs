@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel.Syndication;
+using System.Xml;
+
+namespace Sylavel.PaperBoy.Feeds.Rss {
+  [Serializable]
+  public class RssFeed : RssElement {
+    private readonly List<RssChannel> channels = new List<RssChannel>();
+
+    public List<RssChannel> Channels {
+      get { return channels; }
+    }
+
+    /// <summary>
+    /// Reads an RSS 2.0 or Atom document from its address. A document that can't be read gives a
+    /// feed with no channel.
+    /// </summary>
+    public static RssFeed Read(string url) {
+      RssFeed feed = new RssFeed();
+      SyndicationFeed document;
+      try {
+        using (XmlReader reader = XmlReader.Create(url))
+          document = SyndicationFeed.Load(reader);
+      }
+      catch (Exception) {
+        return feed;
+      }
+
+      RssChannel channel = new RssChannel();
+      foreach (SyndicationItem item in document.Items)
+        channel.Items.Add(new RssItem(item));
+      feed.Channels.Add(channel);
+      return feed;
+    }
+  }
+}

@@ -1,0 +1,11 @@
+namespace Sylavel.PaperBoy.UI.Interop
+{
+    using System.Runtime.InteropServices;
+
+    [ComImport, Guid("D30C1661-CDAF-11D0-8A3E-00C04FC9E26E"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    public interface IWebBrowser2
+    {
+        [DispId(203)]
+        object Document { get; }
+    }
+}
