@@ -37,7 +37,9 @@ namespace Sylavel.PaperBoy.Feeds {
     }
 
     private void watcher_FeedRenamed(string Path, string oldPath) {
+      feedsManager.allfeeds.Remove(oldPath);
       this.Path = Path;
+      feedsManager.allfeeds[Path] = new WeakReference(this);
       OnPropertyChanged("Name");
       OnPropertyChanged("Path");
     }

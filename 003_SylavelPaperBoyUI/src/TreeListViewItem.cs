@@ -1,3 +1,4 @@
+using System.Collections;
 using System.ComponentModel;
 using System.Windows;
 
@@ -24,11 +25,23 @@ namespace Sylavel.PaperBoy.UI
         }
 
         /// <summary>
-        /// An explicit refresh of the children's view is what makes it load them (the comments).
+        /// The first refresh of the children's view only raises Reset; each refresh after it, on
+        /// expanding, loads them (the comments).
         /// </summary>
+        protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
+        {
+            base.OnItemsSourceChanged(oldValue, newValue);
+            RefreshView();
+        }
+
         protected override void OnExpanded(RoutedEventArgs e)
         {
             base.OnExpanded(e);
+            RefreshView();
+        }
+
+        private void RefreshView()
+        {
             ICollectionView view = ItemsSource as ICollectionView;
             if (view != null)
                 view.Refresh();

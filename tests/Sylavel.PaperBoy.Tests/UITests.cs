@@ -17,7 +17,8 @@ namespace Sylavel.PaperBoy.Tests
         {
             string url = FeedStore.Serve("/settings.xml", "application/rss+xml", FeedStore.Rss(FeedStore.Item("s1", "One")));
             FeedStore.WriteFeed("Settings\\Blog", url);
-            Feed feed = FeedStore.FeedIn(FeedStore.Folder("Settings"), "Blog");
+            FeedFolder folder = FeedStore.Folder("Settings");
+            Feed feed = FeedStore.FeedIn(folder, "Blog");
             FeedStore.Download(feed);
 
             FeedSettings settings = new FeedSettings(FeedStore.Manager, feed);
@@ -50,6 +51,10 @@ namespace Sylavel.PaperBoy.Tests
 
             Assert.Equal(FeedInterval.Default, feed.SyncSetting);
             Assert.Equal(0, feed.MaxItemCount);
+
+            // The renamed feed is still the one its folder lists.
+            feed.Delete();
+            Assert.Empty(folder.FoldersAndFeeds);
         }
 
         [Fact]
