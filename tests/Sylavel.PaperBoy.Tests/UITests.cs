@@ -74,19 +74,21 @@ namespace Sylavel.PaperBoy.Tests
         }
 
         [Fact]
-        public void HtmlToXamlConverterTurnsHeadingsListsAndImagesIntoASection()
+        public void HtmlToXamlConverterTurnsHeadingsListsImagesAndAnchorsIntoASection()
         {
             XmlElement section = HtmlToXamlConverter.ConvertHtmlToXamlElement(
-                "<BODY><H1>Title</H1><UL><LI>a</LI><LI>b</LI></UL><IMG src=\"http://example.com/i.png\" /><IMG src=\"relative.png\" /></BODY>", false);
+                "<BODY><H1>Title</H1><UL><LI>a</LI><LI>b</LI></UL><IMG src=\"http://example.com/i.png\" /><IMG src=\"relative.png\" /><P><A name=\"top\">anchor</A></P></BODY>", false);
 
             Assert.Equal("Section", section.LocalName);
-            Assert.Equal(new[] { "Paragraph", "List", "Paragraph" }, Names(section));
+            Assert.Equal(new[] { "Paragraph", "List", "Paragraph", "Paragraph" }, Names(section));
             Assert.Equal("Bold", ((XmlElement)section.ChildNodes[0]).GetAttribute("FontWeight"));
             Assert.Equal(new[] { "ListItem", "ListItem" }, Names((XmlElement)section.ChildNodes[1]));
             XmlElement image = (XmlElement)section.ChildNodes[2].FirstChild.FirstChild;
             Assert.Equal("Image", image.LocalName);
             Assert.Equal("http://example.com/i.png", image.GetAttribute("Source"));
             Assert.Single(section.ChildNodes[2].ChildNodes);
+            // An anchor without an address is no link.
+            Assert.Equal("Span", section.ChildNodes[3].FirstChild.LocalName);
         }
 
         private static string[] Names(XmlElement element)

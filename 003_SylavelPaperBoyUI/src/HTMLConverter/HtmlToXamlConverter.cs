@@ -145,11 +145,17 @@ namespace Sylavel.PaperBoy.UI.HTMLConverter
                     Create(inlines, "LineBreak");
                     break;
                 case "A":
-                    XmlElement hyperlink = Create(inlines, "Hyperlink");
-                    string href = Attribute(node, "href");
-                    if (!string.IsNullOrEmpty(href))
-                        hyperlink.SetAttribute("NavigateUri", href);
-                    AddInlines(hyperlink, node, preserveSpace);
+                    // A link needs an address: an anchor without one keeps its content in a Span.
+                    Uri href;
+                    XmlElement link;
+                    if (Uri.TryCreate(Attribute(node, "href"), UriKind.RelativeOrAbsolute, out href) && href.OriginalString.Length > 0)
+                    {
+                        link = Create(inlines, "Hyperlink");
+                        link.SetAttribute("NavigateUri", href.OriginalString);
+                    }
+                    else
+                        link = Create(inlines, "Span");
+                    AddInlines(link, node, preserveSpace);
                     break;
                 case "B":
                 case "STRONG":
