@@ -169,12 +169,18 @@ namespace Microsoft.Feeds.Interop {
         }
       }
 
-      ChangeItems(path, feed => {
-        if (error == FEEDS_DOWNLOAD_ERROR.FDE_NONE)
-          Merge(feed, document.Root, parsed);
-        feed.SetAttributeValue("status", error == FEEDS_DOWNLOAD_ERROR.FDE_NONE ? FEEDS_DOWNLOAD_STATUS.FDS_DOWNLOADED : FEEDS_DOWNLOAD_STATUS.FDS_DOWNLOAD_FAILED);
-        feed.SetAttributeValue("error", error);
-      });
+      try {
+        ChangeItems(path, feed => {
+          if (error == FEEDS_DOWNLOAD_ERROR.FDE_NONE)
+            Merge(feed, document.Root, parsed);
+          feed.SetAttributeValue("status", error == FEEDS_DOWNLOAD_ERROR.FDE_NONE ? FEEDS_DOWNLOAD_STATUS.FDS_DOWNLOADED : FEEDS_DOWNLOAD_STATUS.FDS_DOWNLOAD_FAILED);
+          feed.SetAttributeValue("error", error);
+        });
+      }
+      catch (IOException) {
+        // The feed was deleted or renamed while it downloaded: there is nothing to write.
+        return;
+      }
       Raise<FeedWatcher>(path, w => w.OnFeedDownloadCompleted(path, error));
     }
 
