@@ -47,10 +47,13 @@ namespace Microsoft.Feeds.Interop {
     /// The download runs on a worker thread; the feed is downloading until it ends.
     /// </summary>
     public void AsyncDownload() {
-      string downloading = path;
-      store.Change(downloading, feed => feed.SetAttributeValue("status", FEEDS_DOWNLOAD_STATUS.FDS_DOWNLOADING));
+      string downloading = path, url = null;
+      store.Change(downloading, feed => {
+        feed.SetAttributeValue("status", FEEDS_DOWNLOAD_STATUS.FDS_DOWNLOADING);
+        url = (string)feed.Attribute("url");
+      });
       store.Raise<FeedWatcher>(downloading, w => w.OnFeedDownloading(downloading));
-      ThreadPool.QueueUserWorkItem(delegate { store.Download(downloading); });
+      ThreadPool.QueueUserWorkItem(delegate { store.Download(downloading, url); });
     }
 
     public FEEDS_SYNC_SETTING SyncSetting {

@@ -146,8 +146,7 @@ namespace Microsoft.Feeds.Interop {
 
     #region Download
 
-    internal void Download(string path) {
-      string url = Read(path, feed => (string)feed.Attribute("url"));
+    internal void Download(string path, string url) {
       FEEDS_DOWNLOAD_ERROR error = FEEDS_DOWNLOAD_ERROR.FDE_NONE;
       byte[] data = null;
       XDocument document = null;
