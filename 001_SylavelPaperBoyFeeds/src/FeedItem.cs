@@ -4,8 +4,8 @@ using Microsoft.Feeds.Interop;
 
 namespace Sylavel.PaperBoy.Feeds {
   public class FeedItem : NotifyItem, IFeedItem, IDelete {
-    private const string WfwNamespace = "http://wellformedweb.org/CommentAPI/";
-    private const string SlashNamespace = "http://purl.org/rss/1.0/modules/slash/";
+    internal const string WfwNamespace = "http://wellformedweb.org/CommentAPI/";
+    internal const string SlashNamespace = "http://purl.org/rss/1.0/modules/slash/";
 
     internal Microsoft.Feeds.Interop.IFeedItem feedItem;
 

@@ -111,11 +111,12 @@ namespace Microsoft.Feeds.Interop {
     internal void ChangeItems(string path, Action<XElement> change) {
       int flags = 0;
       Change(path, feed => {
-        int total = Count(feed, false), unread = Count(feed, true);
+        int unread = Count(feed, true), read = Count(feed, false) - unread;
         change(feed);
-        if (Count(feed, false) - Count(feed, true) != total - unread)
+        int unreadAfter = Count(feed, true);
+        if (Count(feed, false) - unreadAfter != read)
           flags |= ReadCountChanged;
-        if (Count(feed, true) != unread)
+        if (unreadAfter != unread)
           flags |= UnreadCountChanged;
       });
       if (flags != 0) {

@@ -5,9 +5,6 @@ using System.ServiceModel.Syndication;
 namespace Sylavel.PaperBoy.Feeds.Rss {
   [Serializable]
   public class RssItem : RssElement, IFeedItem {
-    private const string WfwNamespace = "http://wellformedweb.org/CommentAPI/";
-    private const string SlashNamespace = "http://purl.org/rss/1.0/modules/slash/";
-
     private string title = "";
     private Uri link = RssDefault.Uri;
     private string description = "";
@@ -36,8 +33,8 @@ namespace Sylavel.PaperBoy.Feeds.Rss {
       if (item.PublishDate != default(DateTimeOffset))
         date = item.PublishDate.LocalDateTime;
       comments = FeedItem.ToUri(Extension<string>(item, "comments", ""));
-      commentRss = FeedItem.ToUri(Extension<string>(item, "commentRss", WfwNamespace));
-      commentsCount = Extension<int>(item, "comments", SlashNamespace);
+      commentRss = FeedItem.ToUri(Extension<string>(item, "commentRss", FeedItem.WfwNamespace));
+      commentsCount = Extension<int>(item, "comments", FeedItem.SlashNamespace);
     }
 
     private static T Extension<T>(SyndicationItem item, string name, string ns) {
