@@ -34,11 +34,11 @@ namespace Sylavel.PaperBoy.UI
         #region Reflection
 
         /// <summary>
-        /// Both members are non-public parts of the framework's browser host, looked up once per
-        /// type; if the type or member name changes, these are null and every use below throws.
+        /// Both members are internal to the framework's browser host, System.Windows.Controls.WebBrowser,
+        /// and its base ActiveXHost: not in the reference assemblies, reflection finds them at run time.
         /// </summary>
-        private static readonly MethodInfo AxIWebBrowser2Property = Type.GetType("MS.Internal.Controls.WebBrowser, PresentationFramework, Version=3.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35").GetMethod("GetAxIWebBrowser2", BindingFlags.Instance | BindingFlags.NonPublic);
-        private static readonly PropertyInfo ActiveXInstanceProperty = Type.GetType("MS.Internal.Controls.WebBrowser, PresentationFramework, Version=3.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35").GetProperty("ActiveXInstance", BindingFlags.Instance | BindingFlags.NonPublic);
+        private static readonly MethodInfo AxIWebBrowser2Property = typeof(System.Windows.Controls.WebBrowser).GetProperty("AxIWebBrowser2", BindingFlags.Instance | BindingFlags.NonPublic).GetGetMethod(true);
+        private static readonly PropertyInfo ActiveXInstanceProperty = typeof(System.Windows.Controls.WebBrowser).GetProperty("ActiveXInstance", BindingFlags.Instance | BindingFlags.NonPublic);
 
         #endregion
 
