@@ -68,15 +68,15 @@ namespace Sylavel.PaperBoy.Feeds {
       get { return new Uri(feed.Url); }
     }
 
+    /// <summary>
+    /// Empty until it is refreshed: the list control that binds it does so (IRefresh)
+    /// </summary>
     public FeedItemCollection Items {
       get {
         if (_items == null) {
           lock (this) {
-            if (_items == null) {
-              FeedItemCollection items = new FeedItemCollection(this);
-              items.Refresh();
-              _items = items;
-            }
+            if (_items == null)
+              _items = new FeedItemCollection(this);
           }
         }
         return _items;

@@ -6,7 +6,7 @@ namespace Sylavel.PaperBoy.Feeds {
   /// <summary>
   /// Read-only list of the items of several lists, in order
   /// </summary>
-  public class MergedCollection : IList, INotifyCollectionChanged {
+  public class MergedCollection : IList, INotifyCollectionChanged, IRefresh {
     private readonly INotifyCollectionChanged[] _lists;
 
     public event NotifyCollectionChangedEventHandler CollectionChanged;
@@ -21,6 +21,17 @@ namespace Sylavel.PaperBoy.Feeds {
       NotifyCollectionChangedEventHandler handler = CollectionChanged;
       if (handler != null)
         handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+    }
+
+    /// <summary>
+    /// Refreshes the lists that can be (a folder's feeds' items), as the list control that binds it does
+    /// </summary>
+    public void Refresh() {
+      foreach (INotifyCollectionChanged list in _lists) {
+        IRefresh refresh = list as IRefresh;
+        if (refresh != null)
+          refresh.Refresh();
+      }
     }
 
     public int Count {

@@ -85,6 +85,9 @@ namespace Sylavel.PaperBoy.Tests
             FeedStore.WriteFeed("Again\\Blog", url);
             Feed feed = FeedStore.FeedIn(FeedStore.Folder("Again"), "Blog");
             FeedStore.Download(feed);
+            // A feed's items come from Refresh, as the list control that binds them asks.
+            Assert.Empty(feed.Items);
+            feed.Items.Refresh();
             FeedItem one = Assert.Single(feed.Items);
             one.IsRead = true;
 
@@ -111,6 +114,7 @@ namespace Sylavel.PaperBoy.Tests
             feed.MaxItemCount = 2;
 
             FeedStore.Download(feed);
+            feed.Items.Refresh();
 
             Assert.Equal(new[] { "Three", "Two" }, feed.Items.OrderByDescending(i => i.LocalId).Select(i => i.Title));
         }
@@ -122,6 +126,7 @@ namespace Sylavel.PaperBoy.Tests
             FeedStore.WriteFeed("Failing\\Blog", url);
             Feed feed = FeedStore.FeedIn(FeedStore.Folder("Failing"), "Blog");
             FeedStore.Download(feed);
+            feed.Items.Refresh();
 
             lock (FeedStore.Pages)
                 FeedStore.Pages.Remove("/failing.xml");
@@ -148,6 +153,7 @@ namespace Sylavel.PaperBoy.Tests
             inner.FoldersAndFeeds.Refresh();
             Feed feed = FeedStore.FeedIn(inner, "Blog");
             FeedStore.Download(feed);
+            feed.Items.Refresh();
             List<string> changed = new List<string>();
             top.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
 
@@ -175,6 +181,9 @@ namespace Sylavel.PaperBoy.Tests
             FeedFolder folder = FeedStore.Folder("Merged");
             FeedStore.Download(FeedStore.FeedIn(folder, "A"));
             MergedCollection items = folder.Items;
+            Assert.Empty(items);
+            // The list control that binds a folder's items refreshes them.
+            items.Refresh();
             Assert.Single(items);
             int resets = 0;
             items.CollectionChanged += (s, e) => resets += e.Action == NotifyCollectionChangedAction.Reset ? 1 : 0;
@@ -197,6 +206,7 @@ namespace Sylavel.PaperBoy.Tests
             FeedFolder folder = FeedStore.Folder("Delete");
             Feed feed = FeedStore.FeedIn(folder, "Blog");
             FeedStore.Download(feed);
+            feed.Items.Refresh();
 
             FeedItem item = feed.Items[0];
             item.Delete();

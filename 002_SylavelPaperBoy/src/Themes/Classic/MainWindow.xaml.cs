@@ -42,6 +42,9 @@ namespace Sylavel.PaperBoy.Themes.Classic
             : base(applicationSettings)
         {
             InitializeComponent();
+            // The Feed tab's Frame stops the walk up to the window, so the reader binds to it here.
+            this.title.SetBinding(TextBlock.TextProperty, new Binding("CurrentFeed.Items/Title") { Source = this });
+            this.documentReader.SetBinding(HtmlFlowDocumentReader.HtmlProperty, new Binding("CurrentFeed.Items/Description") { Source = this });
         }
 
         protected override void OnSourceInitialized(EventArgs e)
