@@ -1,4 +1,3 @@
-using System.Collections;
 using System.ComponentModel;
 using System.Windows;
 
@@ -25,15 +24,9 @@ namespace Sylavel.PaperBoy.UI
         }
 
         /// <summary>
-        /// The first refresh of the children's view only raises Reset; each refresh after it, on
-        /// expanding, loads them (the comments).
+        /// WPF refreshes the children's view once when it becomes the row's items, and that first
+        /// refresh only raises Reset; each refresh after it, on expanding, loads them (the comments).
         /// </summary>
-        protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
-        {
-            base.OnItemsSourceChanged(oldValue, newValue);
-            RefreshView();
-        }
-
         protected override void OnExpanded(RoutedEventArgs e)
         {
             base.OnExpanded(e);
