@@ -467,6 +467,9 @@ namespace Sylavel.PaperBoy.UI
 						IFeedFolder folder = feed.Parent;
 						do
 						{
+							// A folder never expanded, or collapsed, has no entries: they are loaded as FeedFolder.Items does.
+							if (folder.FoldersAndFeeds.Count == 0)
+								folder.FoldersAndFeeds.Refresh();
 							folderView = (ListCollectionView)CollectionViewSource.GetDefaultView(folder.FoldersAndFeeds);
 							if (feed != null)
 								index = folderView.IndexOf(feed);
@@ -505,6 +508,8 @@ namespace Sylavel.PaperBoy.UI
 									// ma non sono state ancora processate
 									// Resetta gli indici per rifare la ricerca
 									feed = null;
+									// Once only: at the next end the search goes up.
+									localToRemove = 0;
 								}
 								else
 								{
@@ -519,8 +524,8 @@ namespace Sylavel.PaperBoy.UI
 								}
 							}
 							// Se non avevo un feed e sono finito nella cartella di root
-							// e trovo un feed esco
-						} while (!(feed is Feed));
+							// e trovo un feed con elementi non letti esco
+						} while (!(feed is Feed && feed.HasUnreadItems));
 					}
 					else
 					{
