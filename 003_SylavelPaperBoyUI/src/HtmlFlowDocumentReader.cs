@@ -360,8 +360,9 @@ namespace Sylavel.PaperBoy.UI
         }
 
         /// <summary>
-        /// Text nodes are written as escaped content and every other node as an element named by
-        /// nodeName. Only attributes that are specified and have a value are kept.
+        /// Text nodes are written as escaped content, comments are left out, and every other node
+        /// is written as an element named by nodeName. Only attributes that are specified and have
+        /// a value are kept.
         /// </summary>
         private static void WriteNode(IHTMLDOMNode node, XmlTextWriter writer)
         {
@@ -374,6 +375,10 @@ namespace Sylavel.PaperBoy.UI
                 }
                 return;
             }
+
+            // A comment (nodeName #comment) is no XML name, and has nothing to show.
+            if (node.nodeType == 8)
+                return;
 
             // Altrimenti crea il tag 
             writer.WriteStartElement(node.nodeName);

@@ -91,6 +91,18 @@ namespace Sylavel.PaperBoy.Tests
             Assert.Equal("Span", section.ChildNodes[3].FirstChild.LocalName);
         }
 
+        [Fact]
+        public void HtmlToXamlConverterKeepsTheTextOfPrefixedTagsAndOfTextThatBeginsWithABrace()
+        {
+            // Word-made HTML as WriteNode writes it: its comments left out, its prefixed names kept.
+            XmlElement document = HtmlToXamlConverter.ConvertHtmlToXamlElement(
+                "<BODY><P class=\"MsoNormal\">Word<O:P o:title=\"t\"> text</O:P></P><P>{not markup}</P></BODY>", true);
+
+            Assert.Equal(new[] { "Word", " text" }, document.ChildNodes[0].ChildNodes.Cast<XmlElement>().Select(r => r.GetAttribute("Text")));
+            // XamlReader reads {} at the start of a value as an escape, not as a markup extension.
+            Assert.Equal("{}{not markup}", ((XmlElement)document.ChildNodes[1].FirstChild).GetAttribute("Text"));
+        }
+
         private static string[] Names(XmlElement element)
         {
             return element.ChildNodes.Cast<XmlNode>().Select(n => n.LocalName).ToArray();

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
 
@@ -18,7 +19,8 @@ namespace Sylavel.PaperBoy.UI.HTMLConverter
         {
             XmlDocument html = new XmlDocument();
             html.PreserveWhitespace = true;
-            html.LoadXml(htmlString);
+            // HTML has no namespaces: a prefixed name, such as Word's O:P, is read as a plain name.
+            html.Load(new XmlTextReader(new StringReader(htmlString)) { Namespaces = false });
 
             XmlDocument xaml = new XmlDocument();
             XmlElement root = xaml.CreateElement(asFlowDocument ? "FlowDocument" : "Section", XamlNamespace);
@@ -134,8 +136,9 @@ namespace Sylavel.PaperBoy.UI.HTMLConverter
             if (node.NodeType != XmlNodeType.Element)
             {
                 string text = preserveSpace ? node.Value : Regex.Replace(node.Value ?? string.Empty, @"\s+", " ");
+                // {} keeps a text that begins with { from being read as a markup extension.
                 if (!string.IsNullOrEmpty(text))
-                    Create(inlines, "Run").SetAttribute("Text", text);
+                    Create(inlines, "Run").SetAttribute("Text", text.StartsWith("{") ? "{}" + text : text);
                 return;
             }
 
