@@ -55,7 +55,8 @@ namespace Sylavel.PaperBoy.UI
             _name = feed.Name;
             _address = feed.Url.ToString();
             _syncSettings = feed.SyncSetting;
-            _interval = feed.Interval;
+            // A feed that is never updated shows the "never" entry (-1).
+            _interval = feed.SyncSetting == FeedInterval.Manually ? -1 : feed.Interval;
             _downloadEnclosuresAutomatically = feed.DownloadEnclosuresAutomatically;
             _maxItemCount = feed.MaxItemCount;
             _isKeepAllItems = this.MaxItemCount == 0;
@@ -71,12 +72,11 @@ namespace Sylavel.PaperBoy.UI
         public void Commit()
         {
             feed.Name = this.Name;
-            feed.SyncSetting = this.SyncSettings;
-            // Stored intervals must be positive: 0 or a negative value falls back to 15 minutes,
-            // and a negative value (the "never" entry, -1) also forces the sync setting to Manually.
+            // Under the custom schedule the interval picked decides: the "never" entry (-1) is
+            // Manually, any other entry Interval. Stored intervals must be positive: 0 or a
+            // negative value falls back to 15 minutes.
+            feed.SyncSetting = this.IsDefaultSync ? FeedInterval.Default : this.Interval < 0 ? FeedInterval.Manually : FeedInterval.Interval;
             feed.Interval = this.Interval > 0 ? this.Interval : 15;
-            if (this.Interval < 0)
-                feed.SyncSetting = FeedInterval.Manually;
             feed.DownloadEnclosuresAutomatically = this.DownloadEnclosuresAutomatically;
             // Zero means keep all items; it is the same value the constructor reads back as
             // IsKeepAllItems.

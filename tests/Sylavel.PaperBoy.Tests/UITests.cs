@@ -44,6 +44,15 @@ namespace Sylavel.PaperBoy.Tests
             Assert.Equal(5, feed.MaxItemCount);
             Assert.True(feed.DownloadEnclosuresAutomatically);
 
+            // Reopened, the dialog shows "never"; an interval picked under the custom schedule is what OK writes.
+            settings = new FeedSettings(FeedStore.Manager, feed);
+            Assert.True(settings.IsCustomSync);
+            Assert.Equal(-1, settings.Interval);
+            settings.Interval = settings.Intervals.Single(i => i.Description == "1 hour").Value;
+            settings.Commit();
+            Assert.Equal(FeedInterval.Interval, feed.SyncSetting);
+            Assert.Equal(60, feed.Interval);
+
             settings = new FeedSettings(FeedStore.Manager, feed);
             settings.IsDefaultSync = true;
             settings.IsKeepAllItems = true;
