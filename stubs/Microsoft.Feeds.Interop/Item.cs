@@ -70,8 +70,18 @@ namespace Microsoft.Feeds.Interop {
       }
     }
 
+    /// <summary>
+    /// The flag that the store holds now, as MarkAllItemsRead or another item of the same entry left
+    /// it; an entry gone meanwhile (its feed renamed or deleted, or past the feed's limit) keeps the
+    /// flag last known.
+    /// </summary>
     public bool IsRead {
-      get { return isRead; }
+      get {
+        XElement entry = store.ExistsFeed(feedPath) ? store.Read(feedPath, Entry) : null;
+        if (entry != null)
+          isRead = (bool)entry.Attribute("read");
+        return isRead;
+      }
       set {
         store.ChangeItems(feedPath, feed => Entry(feed).SetAttributeValue("read", value));
         isRead = value;
@@ -91,7 +101,7 @@ namespace Microsoft.Feeds.Interop {
     }
 
     private XElement Entry(XElement feed) {
-      return feed.Elements("entry").First(e => (int)e.Attribute("localId") == localId);
+      return feed.Elements("entry").FirstOrDefault(e => (int)e.Attribute("localId") == localId);
     }
   }
 }

@@ -168,6 +168,7 @@ namespace Sylavel.PaperBoy.Tests
             feed.MarkAllItemsRead();
 
             Assert.Equal(0, feed.UnreadItemCount);
+            Assert.All(feed.Items, i => Assert.True(i.IsRead));
             Assert.False(inner.HasUnreadItems);
             Assert.False(top.HasUnreadItems);
         }
