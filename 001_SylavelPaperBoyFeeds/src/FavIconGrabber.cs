@@ -14,6 +14,7 @@ namespace Sylavel.PaperBoy.Feeds {
       if (!(ar is FavIconGrabberAsyncResult))
         throw new ArgumentException("ar");
 
+      ar.AsyncWaitHandle.WaitOne();
       return ((FavIconGrabberAsyncResult)ar).Image;
     }
 
@@ -38,7 +39,7 @@ namespace Sylavel.PaperBoy.Feeds {
 
       // Creo la richiesta
       HttpWebRequest request = (HttpWebRequest)WebRequest.Create(u);
-      request.UserAgent = "User-Agent: Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 6.0;)";
+      request.UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows NT 6.0;)";
       request.BeginGetResponse(new AsyncCallback(OnGetResponse), new RequestState(result, request));
     }
 
@@ -51,8 +52,11 @@ namespace Sylavel.PaperBoy.Feeds {
           stateDati.Result.Complete(response.GetResponseStream());
           return;
         }
+        response.Close();
       }
-      catch (WebException) {
+      catch (WebException e) {
+        if (e.Response != null)
+          e.Response.Close();
       }
 
       TryDirectory(stateDati.Request.RequestUri, stateDati.Result, 1);

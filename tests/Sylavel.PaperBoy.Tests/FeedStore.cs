@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -22,6 +23,7 @@ namespace Sylavel.PaperBoy.Tests
         public static readonly string Root = Path.Combine(Path.GetTempPath(), "paperboy-tests-" + Guid.NewGuid().ToString("N"));
         public static readonly Dictionary<string, (string Type, byte[] Body)> Pages = new Dictionary<string, (string, byte[])>();
         public static readonly string Server;
+        private static readonly Dictionary<string, IPEndPoint> clients = new Dictionary<string, IPEndPoint>();
         private static readonly HttpListener listener = new HttpListener();
 
         static FeedStore()
@@ -52,11 +54,16 @@ namespace Sylavel.PaperBoy.Tests
                 (string Type, byte[] Body) page;
                 bool found;
                 lock (Pages)
+                {
                     found = Pages.TryGetValue(context.Request.Url.AbsolutePath, out page);
+                    clients[context.Request.Url.AbsolutePath] = context.Request.RemoteEndPoint;
+                }
                 context.Response.StatusCode = found ? 200 : 404;
                 if (found)
                 {
                     context.Response.ContentType = page.Type;
+                    // With its length known, a page closed unread leaves its connection free at once.
+                    context.Response.ContentLength64 = page.Body.Length;
                     context.Response.OutputStream.Write(page.Body, 0, page.Body.Length);
                 }
                 context.Response.Close();
@@ -68,6 +75,15 @@ namespace Sylavel.PaperBoy.Tests
             lock (Pages)
                 Pages[path] = (type, Encoding.UTF8.GetBytes(body));
             return Server + path.TrimStart('/');
+        }
+
+        /// <summary>
+        /// The client connections that the last requests of these paths came over.
+        /// </summary>
+        public static IEnumerable<IPEndPoint> Clients(params string[] paths)
+        {
+            lock (Pages)
+                return paths.Select(path => clients[path]).Distinct().ToList();
         }
 
         /// <summary>

@@ -37,6 +37,9 @@ namespace Sylavel.PaperBoy.Tests
             Assert.Equal("icon of fav", Grab("fav/b/c/page.html?x=1"));
             Assert.Null(Grab("html/page.html"));
             Assert.Null(Grab("nothing/page.html"));
+            // An HTML page or a missing icon gives its connection back for the folder above.
+            Assert.Null(Grab("html/deeper/page.html"));
+            Assert.Single(FeedStore.Clients("/html/deeper/favicon.ico", "/html/favicon.ico", "/favicon.ico"));
         }
 
         private static string Grab(string page)
