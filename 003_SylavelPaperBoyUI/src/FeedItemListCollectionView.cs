@@ -59,7 +59,7 @@ namespace Sylavel.PaperBoy.UI
                     list.Add(new WaitFeedItem());
                 }
                 InvalidateData();
-                // Runs off the UI thread; an exception in Read is not caught here.
+                // Runs off the UI thread; Read gives a feed with no channel when the comment feed can't be read.
                 ThreadPool.QueueUserWorkItem(LoadComments);
             }
         }

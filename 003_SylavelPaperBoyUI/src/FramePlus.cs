@@ -276,7 +276,7 @@ namespace Sylavel.PaperBoy.UI
 
         #endregion
 
-        public const int E_NoInterface = unchecked((int)0x80040215);
+        public const int E_NoInterface = unchecked((int)0x80004002);
 
         #endregion
 
@@ -372,9 +372,10 @@ namespace Sylavel.PaperBoy.UI
 
                 // Per ogni percentuale sopra il 10% considero uno screenshot
                 if (percent > lastPercent + 10)
+                {
                     this.TakeScreenshot();
-
-                lastPercent = percent;
+                    lastPercent = percent;
+                }
 
                 progressComplete = percent == 100;
             }

@@ -277,10 +277,10 @@ namespace Sylavel.PaperBoy.UI
             }
 
             // Attende un po' per far finire un eventuale thread precedente
-            if (parserThread != null)
+            Thread threadToDelete = parserThread;
+            if (threadToDelete != null)
             {
-                Thread threadToDelete = parserThread;
-                parserThread.Abort();
+                threadToDelete.Abort();
                 threadToDelete.Join(100);
             }
 
@@ -319,7 +319,8 @@ namespace Sylavel.PaperBoy.UI
                 }
                 finally
                 {
-                    parserThread = null;
+                    // Cleared only while it still names this thread, not a newer parse started meanwhile.
+                    Interlocked.CompareExchange(ref parserThread, null, Thread.CurrentThread);
                 }
             }
             catch (ThreadAbortException)

@@ -25,7 +25,7 @@ namespace Sylavel.PaperBoy.UI
 		private FeedsManager feedsManager;
 		private System.Windows.Forms.NotifyIcon notifyIcon;
 		private readonly ApplicationSettingsBase _applicationSettings;
-		private Dictionary<string, FeedSetting> _feedSettings;
+		private Dictionary<string, FeedSetting> _feedSettings = new Dictionary<string, FeedSetting>();
 		private CollectionViewSource feedSource;
 
 		#region Properties

@@ -24,6 +24,9 @@ namespace Sylavel.PaperBoy.Tests
             Assert.Equal("first", channel.Items[0].Description);
             // A comment feed that can't be read gives no channel.
             Assert.Empty(RssFeed.Read(FeedStore.Server + "no-comments.xml").Channels);
+            // Nor does one whose item holds a malformed date.
+            Assert.Empty(RssFeed.Read(FeedStore.Serve("/bad-comments.xml", "application/rss+xml",
+                FeedStore.Rss("<item><title>Re: bad</title><pubDate>yesterday</pubDate></item>"))).Channels);
         }
 
         [Fact]

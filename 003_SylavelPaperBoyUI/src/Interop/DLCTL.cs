@@ -36,13 +36,9 @@ namespace Sylavel.PaperBoy.UI.Interop
 
         NO_METACHARSET = 0x00010000,    // Don't require meta-charset before using it
 
-        /// <summary>
-        /// These two values share the 0x40000000 bit with SILENT, so testing that bit cannot tell
-        /// them apart.
-        /// </summary>
-        URL_ENCODING_DISABLE_UTF8 = 0x40000001,   // Don't send UTF-8 url encode bytes
+        URL_ENCODING_DISABLE_UTF8 = 0x00020000,   // Don't send UTF-8 url encode bytes
 
-        URL_ENCODING_ENABLE_UTF8 = 0x40000002,    // Send UTF-8 url encode bytes
+        URL_ENCODING_ENABLE_UTF8 = 0x00040000,    // Send UTF-8 url encode bytes
 
         NO_CLIENTPULL = 0x20000000, // Tell URLMon to not support ClientPull like refreshes
 
