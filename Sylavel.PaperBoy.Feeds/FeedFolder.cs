@@ -29,11 +29,11 @@ namespace Sylavel.PaperBoy.Feeds {
     }
 
     private void watcher_FeedDeleted(string Path) {
-      FeedBase folder = feedsManager.GetFeedByPathFromCache(Path);
-      if (folder != null) {
+      FeedBase feed = feedsManager.GetFeedByPathFromCache(Path);
+      if (feed != null) {
         feedsManager.allfeeds.Remove(Path);
 
-        ((Feed)folder).Parent.FoldersAndFeeds.Remove(folder);
+        ((Feed)feed).Parent.FoldersAndFeeds.Remove(feed);
       }
     }
 
@@ -42,19 +42,19 @@ namespace Sylavel.PaperBoy.Feeds {
     }
 
     private void watcher_FolderMovedFrom(string Path, string oldPath) {
-      FeedFolder feed = feedsManager.GetFeedByPathFromCache(oldPath) as FeedFolder;
-      if (feed != null) {
+      FeedFolder folder = feedsManager.GetFeedByPathFromCache(oldPath) as FeedFolder;
+      if (folder != null) {
 
         feedsManager.allfeeds.Remove(oldPath);
 
-        feed.Parent.FoldersAndFeeds.Remove(feed);
+        folder.Parent.FoldersAndFeeds.Remove(folder);
 
-        feed.Path = Path;
-        feed.FoldersAndFeeds.Refresh();
+        folder.Path = Path;
+        folder.FoldersAndFeeds.Refresh();
 
-        feed.Parent.FoldersAndFeeds.Add(feed);
+        folder.Parent.FoldersAndFeeds.Add(folder);
 
-        feedsManager.allfeeds[Path] = new WeakReference(feed);
+        feedsManager.allfeeds[Path] = new WeakReference(folder);
       }
     }
 

@@ -24,14 +24,14 @@ namespace Sylavel.PaperBoy.UI
         /// </summary>
         protected static void OnIsRefreshingChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            FeedIcon thiz = (FeedIcon) d;
-            Storyboard story = (Storyboard) thiz.FindResource("animation");
+            FeedIcon icon = (FeedIcon) d;
+            Storyboard story = (Storyboard) icon.FindResource("animation");
             if (story != null)
             {
-                if (thiz.IsRefreshing)
-                    story.Begin(thiz, true);
+                if (icon.IsRefreshing)
+                    story.Begin(icon, true);
                 else
-                    story.Stop(thiz);
+                    story.Stop(icon);
             }
         }
 

@@ -173,8 +173,7 @@ namespace Sylavel.PaperBoy.UI
         {
             get 
             { 
-                int federalTime = manager.DefaultInterval;
-                TimeSpan t = TimeSpan.FromMinutes(federalTime);
+                TimeSpan t = TimeSpan.FromMinutes(manager.DefaultInterval);
                 // For example 1440 minutes gives "1 days" and 90 minutes gives "1.5 hours";
                 // plurals are not adjusted.
                 if (t.Ticks >= TimeSpan.TicksPerDay)

@@ -244,19 +244,19 @@ namespace Sylavel.PaperBoy.UI
 
         static void OnHtmlChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
         {
-            HtmlFlowDocumentReader rt = (HtmlFlowDocumentReader) element;
+            HtmlFlowDocumentReader reader = (HtmlFlowDocumentReader) element;
 
             // Resetta il documento
-            rt.RaiseEvent(new RoutedEventArgs(DocumentResetEvent));
+            reader.RaiseEvent(new RoutedEventArgs(DocumentResetEvent));
             // browser_Navigated returns at once while a Document is set, so clearing it is what
             // lets the next load be converted. With null Html the document stays empty and
             // DocumentReady is not raised.
-            rt.Document = null;
+            reader.Document = null;
 
             if (e.NewValue != null)
             {
                 // Loading is asynchronous; browser_Navigated continues the work.
-                rt.browser.DocumentText = string.Format("<html><body>{0}</body></html>", e.NewValue);
+                reader.browser.DocumentText = string.Format("<html><body>{0}</body></html>", e.NewValue);
             }
         }
 

@@ -462,8 +462,8 @@ namespace Sylavel.PaperBoy.UI
 					if (!hasFeed)
 					{
 						int index;
-						int? localToRemove;
-						localToRemove = null;
+						int? startIndex;
+						startIndex = null;
 						IFeedFolder folder = feed.Parent;
 						do
 						{
@@ -476,8 +476,8 @@ namespace Sylavel.PaperBoy.UI
 							else
 								index = -1;
 							// Chek next number
-							if (localToRemove == null)
-								localToRemove = index;
+							if (startIndex == null)
+								startIndex = index;
 							// Incrementa l'indice corrente
 							index++;
 							// Moving past the end of the list leads either to a rescan of the same
@@ -499,17 +499,17 @@ namespace Sylavel.PaperBoy.UI
 							else
 							{
 								// Controlla se esiste qualche indice alto non ancora processato
-								if (localToRemove > 0 &&
-									localToRemove != null &&
-									index > localToRemove &&
-									localToRemove != null)
+								if (startIndex > 0 &&
+									startIndex != null &&
+									index > startIndex &&
+									startIndex != null)
 								{
 									// Ci sono altre cartelle più in alto per folder
 									// ma non sono state ancora processate
 									// Resetta gli indici per rifare la ricerca
 									feed = null;
 									// Once only: at the next end the search goes up.
-									localToRemove = 0;
+									startIndex = 0;
 								}
 								else
 								{
