@@ -22,8 +22,7 @@ namespace Sylavel.PaperBoy.Feeds {
       UriBuilder ub = new UriBuilder(uri);
       ub.Query = string.Empty;
 
-      string temp = ub.ToString();
-      string directoryUri = temp;
+      string directoryUri = ub.ToString();
 
       for (int i = 0; i <= skip; i++) {
         int indexOf = directoryUri.LastIndexOf('/');

@@ -367,7 +367,7 @@ namespace Sylavel.PaperBoy.UI
             {
                 // For example 350 of 700 gives 50; the result is capped at 100. progress * 100 is
                 // int arithmetic, so progress above about 21 million overflows.
-                int percent = Math.Min((int)((progress * 100) / progressMax), 100);
+                int percent = Math.Min((progress * 100) / progressMax, 100);
                 frame.SetValue(FramePlus.PercentCompletePropertyKey, percent);
 
                 // Per ogni percentuale sopra il 10% considero uno screenshot
@@ -457,8 +457,7 @@ namespace Sylavel.PaperBoy.UI
 
                         // The bitmap is copied here, so deleting the GDI bitmap in the outer
                         // finally does not affect the returned source.
-                        var bitmapSrc = (BitmapSource)method.Invoke(null, new object[5] { bmp.Handle, IntPtr.Zero, Int32Rect.Empty, null, 2 });
-                        return bitmapSrc;
+                        return (BitmapSource)method.Invoke(null, new object[5] { bmp.Handle, IntPtr.Zero, Int32Rect.Empty, null, 2 });
                     }
                     finally
                     {

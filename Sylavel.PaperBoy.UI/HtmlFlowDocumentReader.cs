@@ -179,7 +179,7 @@ namespace Sylavel.PaperBoy.UI
                     link = ((Hyperlink) currentInline).NavigateUri.ToString();
                     break;
                 }
-            };
+            }
             SetValue(FramePlus.StatusTextProperty, link);
         }
 
@@ -389,8 +389,7 @@ namespace Sylavel.PaperBoy.UI
             {
                 if (attribute.specified && attribute.nodeValue != null)
                 {
-                    string value = attribute.nodeValue.ToString();
-                    writer.WriteAttributeString(attribute.nodeName, value);
+                    writer.WriteAttributeString(attribute.nodeName, attribute.nodeValue.ToString());
                 }
             }
 

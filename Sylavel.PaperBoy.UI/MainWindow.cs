@@ -174,7 +174,7 @@ namespace Sylavel.PaperBoy.UI
 			this.SetNotifyIconText();
 			// Root folder property changes keep the tray tooltip's unread count current.
 			notifyIcon.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(ShowWindow);
-			((NotifyItem)feedsManager.RootFolder).PropertyChanged += new PropertyChangedEventHandler(MainWindow_PropertyChanged);
+			feedsManager.RootFolder.PropertyChanged += new PropertyChangedEventHandler(MainWindow_PropertyChanged);
 		}
 
 		private void ShowWindow(object s, EventArgs e)
@@ -462,8 +462,7 @@ namespace Sylavel.PaperBoy.UI
 					if (!hasFeed)
 					{
 						int index;
-						int? startIndex;
-						startIndex = null;
+						int? startIndex = null;
 						IFeedFolder folder = feed.Parent;
 						do
 						{
@@ -500,9 +499,7 @@ namespace Sylavel.PaperBoy.UI
 							{
 								// Controlla se esiste qualche indice alto non ancora processato
 								if (startIndex > 0 &&
-									startIndex != null &&
-									index > startIndex &&
-									startIndex != null)
+									index > startIndex)
 								{
 									// Ci sono altre cartelle più in alto per folder
 									// ma non sono state ancora processate

@@ -15,7 +15,7 @@ namespace Sylavel.PaperBoy.UI
     {
         #region OLE API
 
-        const int DISPID_AMBIENT_DLCONTROL = (int) -5512;
+        const int DISPID_AMBIENT_DLCONTROL = -5512;
 
         /// <summary>
         /// The browser finds this member by its DispId, not by its name, and reads the returned
@@ -24,7 +24,7 @@ namespace Sylavel.PaperBoy.UI
         [DispId(DISPID_AMBIENT_DLCONTROL)]
         public int setFlags()
         {
-            return 1879086976;
+            return unchecked((int)(DLCTL.NO_SCRIPTS | DLCTL.NO_JAVA | DLCTL.NO_RUNACTIVEXCTLS | DLCTL.NO_DLACTIVEXCTLS | DLCTL.NO_FRAMEDOWNLOAD | DLCTL.NO_BEHAVIORS | DLCTL.NO_CLIENTPULL | DLCTL.SILENT | DLCTL.FORCEOFFLINE));
         }
 
         /// <summary>

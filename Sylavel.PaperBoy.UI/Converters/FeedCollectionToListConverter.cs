@@ -15,10 +15,7 @@ namespace Sylavel.PaperBoy.UI.Converters
         object IValueConverter.Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (value is FeedBaseCollection)
-            {
-                FeedBaseCollection col = (FeedBaseCollection)value;
-                return new FeedListCollectionView(col);
-            }
+                return new FeedListCollectionView((FeedBaseCollection)value);
             else
                 throw new ArgumentException("Only FeedBaseCollection permitted", "value");
         }

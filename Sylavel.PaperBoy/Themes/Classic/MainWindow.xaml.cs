@@ -213,7 +213,7 @@ namespace Sylavel.PaperBoy.Themes.Classic
             // the saved widths.
             for (Int32 i = 0; i < feedItems.Columns.Count; i++)
             {
-                CreateSettingsProperty("feedItems_Column" + i.ToString(), (Double)0);
+                CreateSettingsProperty("feedItems_Column" + i.ToString(), 0.0);
             }
         }
 
